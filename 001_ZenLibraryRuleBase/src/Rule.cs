@@ -7,7 +7,8 @@ namespace ZenLibrary.RuleBase
     public enum TestType
     {
         DirectoryScan = 0,
-        FileScan = 1
+        FileScan = 1,
+        BothFileAndDirTest = 2
     }
 
     /// <summary>

@@ -91,10 +91,11 @@ namespace ZenLibrary.RuleBase
 
                 // Each rule type needs a public parameterless constructor.
                 Rule rule = (Rule)Activator.CreateInstance(type);
-                // A rule whose TestType is neither value is created but kept in no list.
+                // BothFileAndDirTest rules check the directory, so they join the directory rules.
                 switch (rule.TestType)
                 {
                     case (TestType.DirectoryScan):
+                    case (TestType.BothFileAndDirTest):
                         directoryRules.Add(rule);
                         break;
                     case (TestType.FileScan):

@@ -19,7 +19,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.File; }
+			get { return TestType.FileScan; }
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.File; }
+			get { return TestType.FileScan; }
 		}
 
 		public override void Configure()
@@ -41,6 +41,7 @@ namespace ZenLibrary.Rules
 				minBitRate = Int32.Parse(selectedBitRateString);
 				allowVBR = bitRateConfig.AllowVBRCheck.IsChecked.Value;
 			}
+			Config.Instance.SaveConfig();
 		}
 
 		protected override void WriteCustomConfigAttributes(XmlWriter writer)

@@ -45,7 +45,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.Directory; }
+			get { return TestType.DirectoryScan; }
 		}
 
 		protected override void WriteCustomConfigAttributes(XmlWriter writer)

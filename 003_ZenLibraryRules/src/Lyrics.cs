@@ -20,7 +20,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.File; }
+			get { return TestType.FileScan; }
 		}
 
 		/// <summary>

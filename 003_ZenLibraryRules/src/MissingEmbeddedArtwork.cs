@@ -38,7 +38,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.File; }
+			get { return TestType.FileScan; }
 		}
 
 		protected override void WriteCustomConfigAttributes(XmlWriter writer)

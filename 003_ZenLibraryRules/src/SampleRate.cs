@@ -24,7 +24,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.File; }
+			get { return TestType.FileScan; }
 		}
 
 		public override void Configure()
@@ -39,6 +39,7 @@ namespace ZenLibrary.Rules
 				string selectedSampleRateString = sampleRateConfig.SampleRateCombo.SelectedItem.ToString().Replace("Hz", "");
 				minSampleRate = Int32.Parse(selectedSampleRateString);
 			}
+			Config.Instance.SaveConfig();
 		}
 
 		protected override void WriteCustomConfigAttributes(XmlWriter writer)

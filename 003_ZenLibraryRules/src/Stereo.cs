@@ -19,7 +19,7 @@ namespace ZenLibrary.Rules
 
 		public override TestType TestType
 		{
-			get { return TestType.File; }
+			get { return TestType.FileScan; }
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace ZenLibrary.Rules
 			{
 				ruleTestResult.TestPassed = false;
 				ruleTestResult.ResultPath = fileInfo.FullName;
-				ruleTestResult.RuleTestFailedString = String.Format("The file \"{0}\" is not streo.", ruleTestResult.ResultPath);
+				ruleTestResult.RuleTestFailedString = String.Format("The file \"{0}\" is not stereo.", ruleTestResult.ResultPath);
 			}
 			return ruleTestResult;
 		}
