@@ -7,9 +7,12 @@ namespace ZenLibrary.Rules.Tests
 {
     public class RuleTests
     {
-        private static void Configure(Rule rule, string settings)
+        /// <summary>
+        /// Reads settings as Config does, from the element that Rule.WriteXml writes.
+        /// </summary>
+        private static void ReadSettings(Rule rule, string saved)
         {
-            using (XmlReader reader = XmlReader.Create(new StringReader(string.Format("<{0} IsEnabled=\"True\" {1} />", rule.GetType(), settings))))
+            using (XmlReader reader = XmlReader.Create(new StringReader(saved)))
             {
                 reader.Read();
                 rule.ReadXml(reader);
@@ -51,7 +54,7 @@ namespace ZenLibrary.Rules.Tests
             AssertFails(rule.RunTest(low.Directory, low), low.FullName, "File \"" + low.FullName + "\" only has a bit rate of 64 kbps");
             Assert.True(rule.RunTest(lowVBR.Directory, lowVBR).TestPassed);
 
-            Configure(rule, "MinBitRate=\"160\" AllowVBR=\"False\"");
+            ReadSettings(rule, "<ZenLibrary.Rules.BitRate IsEnabled=\"True\" MinBitRate=\"160\" AllowVBR=\"False\" />");
             Assert.False(rule.RunTest(lowVBR.Directory, lowVBR).TestPassed);
         }
 
@@ -143,11 +146,7 @@ namespace ZenLibrary.Rules.Tests
             for (int i = 0; i < rules.Length; i++)
             {
                 string saved = string.Format("<{0} IsEnabled=\"False\" {1} />", rules[i].GetType(), settings[i]);
-                using (XmlReader reader = XmlReader.Create(new StringReader(saved)))
-                {
-                    reader.Read();
-                    rules[i].ReadXml(reader);
-                }
+                ReadSettings(rules[i], saved);
                 StringWriter written = new StringWriter();
                 using (XmlWriter writer = XmlWriter.Create(written, new XmlWriterSettings { OmitXmlDeclaration = true }))
                 {
