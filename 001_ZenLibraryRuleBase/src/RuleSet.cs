@@ -61,8 +61,8 @@ namespace ZenLibrary.RuleBase
             // Assemblies already in the domain are searched too, so rules built into the program
             // are found alongside add-ins.
             allAssemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
-            // Only DLLs in the current working directory are loaded.
-            DirectoryInfo appDirInfo = new DirectoryInfo(Environment.CurrentDirectory);
+            // Only DLLs in the program's own folder are loaded, whatever the working directory.
+            DirectoryInfo appDirInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             FileInfo[] dlls = appDirInfo.GetFiles("*.dll");
             foreach (FileInfo fi in dlls)
             {
@@ -72,12 +72,21 @@ namespace ZenLibrary.RuleBase
                 {
                     continue;
                 }
-                Assembly dll = Assembly.LoadFile(fi.FullName);
+                Assembly dll;
+                try
+                {
+                    dll = Assembly.LoadFile(fi.FullName);
+                }
+                catch (BadImageFormatException)
+                {
+                    // A native library or any other file that is not an assembly holds no rules.
+                    continue;
+                }
                 allAssemblies.Add(dll);
             }
             IEnumerable<Type> allTypes =
                 from matchingTypes in allAssemblies
-                from type in matchingTypes.GetTypes()
+                from type in GetLoadableTypes(matchingTypes)
                 where ruleType.IsAssignableFrom(type)
                 select type;
             foreach (Type type in allTypes)
@@ -102,6 +111,22 @@ namespace ZenLibrary.RuleBase
                         fileRules.Add(rule);
                         break;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The types of the assembly that load. Types whose dependencies cannot be resolved are
+        /// left out, so the rest of the assembly's rules are still found.
+        /// </summary>
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(type => type != null);
             }
         }
     }

@@ -8,8 +8,7 @@ namespace ZenLibrary
     public partial class App : Application
     {
         /// <summary>
-        /// Opens the main window. Start the program from its own folder: RuleSet loads the rule
-        /// add-ins from the current folder.
+        /// Opens the main window. RuleSet loads the rule add-ins from the program's own folder.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {

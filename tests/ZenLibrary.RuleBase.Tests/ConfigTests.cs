@@ -1,30 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
 namespace ZenLibrary.RuleBase.Tests
 {
-    /// <summary>
-    /// Rules of this test library, found by RuleSet as it finds an add-in's.
-    /// </summary>
-    public class TestDirectoryRule : Rule
-    {
-        public override string Name { get { return "Directory rule"; } }
-        public override TestType TestType { get { return TestType.DirectoryScan; } }
-        public override RuleTestResult RunTest(DirectoryInfo directoryInfo, FileInfo fileInfo) { return new RuleTestResult(); }
-    }
-
-    public class TestBothRule : TestDirectoryRule
-    {
-        public override TestType TestType { get { return TestType.BothFileAndDirTest; } }
-    }
-
-    public class TestFileRule : TestDirectoryRule
-    {
-        public override TestType TestType { get { return TestType.FileScan; } }
-    }
-
     public class ConfigTests
     {
         /// <summary>
@@ -39,17 +20,20 @@ namespace ZenLibrary.RuleBase.Tests
         public void SaveConfigAndReadConfigKeepTheSettingsThroughRuleSet()
         {
             string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            // Mono takes ApplicationData from XDG_CONFIG_HOME; the empty current folder holds no DLL
-            // for RuleSet to load.
+            // Mono takes ApplicationData from XDG_CONFIG_HOME. The rule add-in lies in the program's
+            // folder, beside a native library, and the program starts from another, empty folder.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(root, "config")).FullName);
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(root, "run")).FullName;
+            File.Copy("/usr/lib/libgdiplus.so", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "native.dll"), true);
             string tagEditor = Path.Combine(root, "tageditor.exe");
             File.WriteAllText(tagEditor, "");
 
-            Rule directoryRule = Assert.Single(RuleSet.Instance.DirectoryRules, rule => rule is TestDirectoryRule && !(rule is TestBothRule));
-            Assert.Single(RuleSet.Instance.DirectoryRules, rule => rule is TestBothRule);
-            Rule fileRule = Assert.Single(RuleSet.Instance.FileRules);
-            Assert.IsType<TestFileRule>(fileRule);
+            // Under Mono the add-in's WPF dialogs do not load; its rules still do.
+            Assert.Equal(new[] { "ZenLibrary.Rules.DirectoryAlbumArtwork", "ZenLibrary.Rules.DirectoryArtistImage" },
+                RuleSet.Instance.DirectoryRules.Select(rule => rule.GetType().FullName).OrderBy(name => name));
+            Assert.Equal(6, RuleSet.Instance.FileRules.Count);
+            Rule directoryRule = RuleSet.Instance.DirectoryRules[0];
+            Rule fileRule = RuleSet.Instance.FileRules[0];
 
             Config.Instance.ReadConfig();
             Config.Instance.BrowsePath = "/music";
