@@ -85,15 +85,27 @@ namespace ZenLibrary
             validExtensions[3] = "*.flac";
 
             List<FileInfo> validFiles = new List<FileInfo>();
+            DirectoryInfo[] directoryInfos;
 
-            foreach (string extension in validExtensions)
+            try
             {
-                validFiles.AddRange(dir.GetFiles(extension));
-            }
+                foreach (string extension in validExtensions)
+                {
+                    validFiles.AddRange(dir.GetFiles(extension));
+                }
 
-            // Subfolders are listed before the rules run, and they are recursed into even when
-            // this folder holds no music files.
-            DirectoryInfo[] directoryInfos = dir.GetDirectories();
+                // Subfolders are listed before the rules run, and they are recursed into even when
+                // this folder holds no music files.
+                directoryInfos = dir.GetDirectories();
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                // A folder the user may not read is reported as an error and skipped with its
+                // subfolders; the scan goes on.
+                string error = string.Format("Folder \"{0}\" could not be read", dir.FullName);
+                mainWindow.Dispatcher.BeginInvoke(new ErrorDelegate(mainWindow.ReportError), DispatcherPriority.Normal, error, ex.Message);
+                return;
+            }
 
             if (validFiles.Count > 0)
             {
