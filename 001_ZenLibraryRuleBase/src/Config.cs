@@ -171,6 +171,12 @@ namespace ZenLibrary.RuleBase
         /// </summary>
         private void ReadRules(XmlReader reader, List<Rule> rules)
         {
+            // A container with no rules is written as one self-closing element, with no end
+            // element to stop at.
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
             reader.Read();  //get past open tag
             while (reader.NodeType != XmlNodeType.EndElement)
             {
