@@ -29,7 +29,7 @@ namespace ZenLibrary.Rules
 			char[] invalidCharacterArray = System.IO.Path.GetInvalidFileNameChars();
 			foreach (char invalidChar in invalidCharacterArray)
 				if (invalidChar != '*')
-					invalidCharacterBuilder.Append(invalidChar);
+					invalidCharacterBuilder.Append(Regex.Escape(invalidChar.ToString()));
 			invalidCharacterBuilder.Append(']');
 			invalidCharacters = invalidCharacterBuilder.ToString();
 		}
