@@ -85,8 +85,8 @@ namespace ZenLibrary.RuleBase
                 allAssemblies.Add(dll);
             }
             IEnumerable<Type> allTypes =
-                from matchingTypes in allAssemblies
-                from type in GetLoadableTypes(matchingTypes)
+                from assembly in allAssemblies
+                from type in GetLoadableTypes(assembly)
                 where ruleType.IsAssignableFrom(type)
                 select type;
             foreach (Type type in allTypes)

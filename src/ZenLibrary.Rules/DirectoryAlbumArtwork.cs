@@ -83,22 +83,22 @@ namespace ZenLibrary.Rules
 		public override RuleTestResult RunTest(DirectoryInfo directoryInfo, FileInfo fileInfo)
 		{
 			// Initialize width and height with failure values.
-			bool artistImageFound = false;
+			bool artworkFound = false;
 			bool artLargeEnough = false;
 			int maxImageWidth = 0;
 			int maxImageHeight = 0;
 			
 			char[] splitter = {';'};
-			string[] ImageFilenames = artFileCombinedString.Split(splitter);
-			foreach (string Name in ImageFilenames)
+			string[] imageFilenames = artFileCombinedString.Split(splitter);
+			foreach (string imageFilename in imageFilenames)
 			{
 				// GetFiles treats each configured name as a search pattern, so one entry can match
 				// several files.
-				FileInfo[] artistImages = directoryInfo.GetFiles(Name);
-				if (artistImages.Length > 0)
+				FileInfo[] artworkFiles = directoryInfo.GetFiles(imageFilename);
+				if (artworkFiles.Length > 0)
 				{
-					artistImageFound = true;
-					foreach (FileInfo info in artistImages)
+					artworkFound = true;
+					foreach (FileInfo info in artworkFiles)
 					{
 						using (Image coverImage = Image.FromFile(info.FullName))
 						{
@@ -122,7 +122,7 @@ namespace ZenLibrary.Rules
 				}
 			}
 			
-			if (artistImageFound)
+			if (artworkFound)
 			{
 				if (artLargeEnough)
 				{

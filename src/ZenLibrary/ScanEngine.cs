@@ -214,7 +214,7 @@ namespace ZenLibrary
 
         private delegate void StatusUpdateDelegate(string path);
         private delegate void ReportDelegate(string result, string path);
-        private delegate void ErrorDelegate(string erorr, string exceptionMessage);
+        private delegate void ErrorDelegate(string error, string exceptionMessage);
         private delegate void ScanCompleteDelegate();
 
         /// <summary>
