@@ -30,7 +30,6 @@ namespace ZenLibrary.Rules
 			RuleTestResult ruleTestResult = new RuleTestResult();
 
 			TagLib.File currentFile = TagLib.File.Create(fileInfo.FullName);
-			ruleTestResult = new RuleTestResult();
 			// Exactly two channels passes. Mono and multichannel files such as 5.1 both fail.
 			if (currentFile.Properties.AudioChannels == 2)
 			{

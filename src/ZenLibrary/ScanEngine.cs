@@ -18,13 +18,13 @@ namespace ZenLibrary
         private bool abortScan;
         private object lockObject = new object();
 
-        private List<ZenLibrary.RuleBase.Rule> directoryRules;
-        private List<ZenLibrary.RuleBase.Rule> fileRules;
+        private List<Rule> directoryRules;
+        private List<Rule> fileRules;
         private MainWindow mainWindow;
 
         public ScanEngine() {}
 
-        public void StartScan(string directoryToScan, List<ZenLibrary.RuleBase.Rule> directoryRules, List<ZenLibrary.RuleBase.Rule> fileRules, MainWindow mainWindow)
+        public void StartScan(string directoryToScan, List<Rule> directoryRules, List<Rule> fileRules, MainWindow mainWindow)
         {
             this.directoryRules = directoryRules;
             this.fileRules = fileRules;
@@ -47,7 +47,7 @@ namespace ZenLibrary
             // handler may start a new scan right away.
             while (!Monitor.TryEnter(lockObject)) {}
             abortScan = false;
-                Monitor.Exit(lockObject);      
+            Monitor.Exit(lockObject);
 
             OnScanCompleted();
         }
