@@ -11,26 +11,26 @@ namespace ZenLibrary.Rules
 	/// pixels; otherwise it reports the artwork as missing or too small.
 	/// </summary>
 	class DirectoryAlbumArtwork : ConfigurableRule
-	{   
+	{
 		private int artMinHeight = 500;
 		private int artMinWidth = 500;
 		private string artFileCombinedString = "Folder.JPG;Folder.JPEG;Folder.PNG";
-		
+
 		public override string Name
 		{
 			get
 			{
-				return "Directory Has Album Artwork"; 
-			} 
+				return "Directory Has Album Artwork";
+			}
 		}
-		
+
 		public override void Configure()
 		{
 			char[] splitter = {';'};
 			DirectoryAlbumArtworkConfig dlg = new DirectoryAlbumArtworkConfig();
 			dlg.ArtHeightText.Text = artMinHeight.ToString();
 			dlg.ArtWidthText.Text = artMinWidth.ToString();
-			
+
 			string[] artFiles = artFileCombinedString.Split(splitter);
 			foreach (string file in artFiles)
 			{
@@ -39,22 +39,22 @@ namespace ZenLibrary.Rules
 
 			if (dlg.ShowDialog() == true)
 			{
-			    // int.Parse throws on non-numeric text in the dialog fields.
-			    artMinHeight = int.Parse(dlg.ArtHeightText.Text);
-			    artMinWidth = int.Parse(dlg.ArtWidthText.Text);
-				
-			    artFileCombinedString = string.Empty;
-			    foreach (string file in dlg.FileList.Items)
-			    {
-				    // Each name gets a trailing ';', so the rebuilt string always ends with the
-				    // separator.
-				    artFileCombinedString = artFileCombinedString + file + ";";
-			    }
+				// int.Parse throws on non-numeric text in the dialog fields.
+				artMinHeight = int.Parse(dlg.ArtHeightText.Text);
+				artMinWidth = int.Parse(dlg.ArtWidthText.Text);
+
+				artFileCombinedString = string.Empty;
+				foreach (string file in dlg.FileList.Items)
+				{
+					// Each name gets a trailing ';', so the rebuilt string always ends with the
+					// separator.
+					artFileCombinedString = artFileCombinedString + file + ";";
+				}
 			}
 			// Settings are saved whether the dialog was accepted or cancelled.
 			Config.Instance.SaveConfig();
 		}
-		
+
 		public override TestType TestType
 		{
 			get { return TestType.BothFileAndDirTest; }
@@ -65,10 +65,10 @@ namespace ZenLibrary.Rules
 			writer.WriteAttributeString("ArtHeight", artMinHeight.ToString());
 			writer.WriteAttributeString("ArtWidth", artMinWidth.ToString());
 			writer.WriteAttributeString("ArtFiles", artFileCombinedString);
-			
+
 			base.WriteCustomConfigAttributes(writer);
 		}
-		
+
 		protected override void ReadCustomConfigAttributes(XmlReader reader)
 		{
 			// These attribute names must match those in WriteCustomConfigAttributes; int.Parse
@@ -76,10 +76,10 @@ namespace ZenLibrary.Rules
 			artMinHeight = int.Parse(reader["ArtHeight"]);
 			artMinWidth = int.Parse(reader["ArtWidth"]);
 			artFileCombinedString = reader["ArtFiles"];
-			
+
 			base.ReadCustomConfigAttributes(reader);
 		}
-		
+
 		public override RuleTestResult RunTest(DirectoryInfo directoryInfo, FileInfo fileInfo)
 		{
 			// Initialize width and height with failure values.
@@ -87,7 +87,7 @@ namespace ZenLibrary.Rules
 			bool artLargeEnough = false;
 			int maxImageWidth = 0;
 			int maxImageHeight = 0;
-			
+
 			char[] splitter = {';'};
 			string[] imageFilenames = artFileCombinedString.Split(splitter);
 			foreach (string imageFilename in imageFilenames)
@@ -102,33 +102,33 @@ namespace ZenLibrary.Rules
 					{
 						using (Image coverImage = Image.FromFile(info.FullName))
 						{
- 		                    // Width and height maxima are tracked separately across all matching
- 		                    // files, so the size in the failure message may combine dimensions
- 		                    // from different images.
- 		                    maxImageWidth = Math.Max(maxImageWidth, coverImage.Width);
-		                    maxImageHeight = Math.Max(maxImageHeight, coverImage.Height);
-		
-		                    //If both width and height match or exceed required, file is high enough quality; abort loop
-		                    if (coverImage.Width >= artMinWidth && coverImage.Height >= artMinHeight)
-		                    {
-			                    artLargeEnough = true;
-			                    break;
-		                    }
+							// Width and height maxima are tracked separately across all matching
+							// files, so the size in the failure message may combine dimensions
+							// from different images.
+							maxImageWidth = Math.Max(maxImageWidth, coverImage.Width);
+							maxImageHeight = Math.Max(maxImageHeight, coverImage.Height);
+
+							//If both width and height match or exceed required, file is high enough quality; abort loop
+							if (coverImage.Width >= artMinWidth && coverImage.Height >= artMinHeight)
+							{
+								artLargeEnough = true;
+								break;
+							}
 						}
- 					}
- 					// The inner break only leaves the file loop, so this stops the search over the
- 					// remaining names once any image passes.
- 					if (artLargeEnough) {break;}
+					}
+					// The inner break only leaves the file loop, so this stops the search over the
+					// remaining names once any image passes.
+					if (artLargeEnough) {break;}
 				}
 			}
-			
+
 			if (artworkFound)
 			{
 				if (artLargeEnough)
 				{
-	  		    	RuleTestResult result = new RuleTestResult();
-			 		result.TestPassed = true;
-			 		return result;
+					RuleTestResult result = new RuleTestResult();
+					result.TestPassed = true;
+					return result;
 				}
 				else
 				{
@@ -138,15 +138,15 @@ namespace ZenLibrary.Rules
 					result.RuleTestFailedString = String.Format("Directory \"{0}\" contains album artwork, but is only {1} x {2} pixels in size.", result.ResultPath, maxImageWidth, maxImageHeight);
 					return result;
 				}
-			 }
-			 else
-			 {
-			 	RuleTestResult result = new RuleTestResult();
+			}
+			else
+			{
+				RuleTestResult result = new RuleTestResult();
 				result.TestPassed = false;
 				result.ResultPath = directoryInfo.FullName;
 				result.RuleTestFailedString = String.Format("Directory \"{0}\" does not contain album artwork.", result.ResultPath);
 				return result;
-			 }
+			}
 		}
 	}
 }
